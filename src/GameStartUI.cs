@@ -162,6 +162,7 @@ public class GameStartUI : MonoBehaviour
 		mIsWaiting3rdPlatform = false;
 
 		UIEventListener.Get(ButtonWechart).onClick += OnButtonClick;
+		UIEventListener.Get(ButtonQQ).onClick += OnButtonClick;
 
 		mBoxType = BoxType.Default;
 		mCertificationType = CertificationType.Logined;

@@ -110,6 +110,8 @@ namespace SimpleFramework.Manager
 
             mIsAccountBindingBeforeLogin = false;
 
+            InitVungleAdEventCallbacks();
+            Vungle.init(vungleAndroidID, vungleIosID);
 
             AudioClip music = Resources.Load("Audio/BGM_main") as AudioClip;
             MusicManager.Add("BGM_main", music);
