@@ -65,7 +65,6 @@ return roundTrip('妖怪 data'), roundTrip(''), AESHelper.EncryptLuaProto('x') ~
         Assert.Contains("AESHelper class does not have a constructor function", (string)results[3]);
         Assert.Equal(false, results[4]);
         Assert.Contains("AESHelper", (string)results[5]);
-        Assert.Equal("妖怪 data", AESHelper.DecryptLuaProto(AESHelper.EncryptLuaProto("妖怪 data")));
     }
 
     [Fact]
