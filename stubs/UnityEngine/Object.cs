@@ -73,7 +73,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            return Engine.objects.FirstOrDefault(o => o.name == name && !o.destroyed && o.activeInHierarchy);
+            return Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
         }
 
         public T GetComponent<T>() where T : class { return components.OfType<T>().FirstOrDefault(); }
@@ -154,7 +154,7 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public static Camera main { get { return Engine.objects.Where(o => !o.destroyed && o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null); } }
+        public static Camera main { get { return Engine.objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null); } }
 
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
