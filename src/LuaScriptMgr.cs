@@ -11,6 +11,10 @@ public class LuaScriptMgr
 {
 	private static List<KeraLua.LuaFunction> functions = new List<KeraLua.LuaFunction>();
 	private static Lua current;
+	// Wraps a registered function, which answers true and its results, or false and the message of
+	// luaL_error; the error is raised here, in Lua.
+	private const string RaiseErrors = "local func = ... local function check(ok, ...) if not ok then error(..., 0) end return ... end "
+		+ "return function(...) return check(func(...)) end";
 	private Lua lua;
 
 	public void Start()
@@ -76,9 +80,27 @@ public class LuaScriptMgr
 		state.NewTable();
 		foreach (LuaMethod reg in regs)
 		{
-			KeraLua.LuaFunction func = new KeraLua.LuaFunction(reg.func);
+			LuaInterface.LuaCSFunction csFunc = reg.func;
+			KeraLua.LuaFunction func = l =>
+			{
+				try
+				{
+					int n = csFunc(l);
+					State(l).PushBoolean(true);
+					State(l).Insert(-n - 1);
+					return n + 1;
+				}
+				catch (LuaInterface.LuaException e)
+				{
+					State(l).PushBoolean(false);
+					State(l).PushString(e.Message);
+					return 2;
+				}
+			};
 			functions.Add(func);
+			state.LoadString(RaiseErrors);
 			state.PushCFunction(func);
+			state.Call(1, 1);
 			state.SetField(-2, reg.name);
 		}
 		state.SetGlobal(libName);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using com.unity3d.player;
 using SimpleFramework.Manager;
@@ -30,12 +31,17 @@ public class DeviceTests
     }
 
     [Fact]
-    public void AVungleAdIsReadyAfterInitAndItsViewReachesLua()
+    public void AVungleAdIsReadyAfterInitAndItsViewReachesLuaOnceAfterARestart()
     {
         ToLogin();
+        string destroyed = Data + "destroyed";
+        File.WriteAllText(Data + "lua/Destroyed.lua", "function GameManager.OnDestroy() io.open('" + destroyed + "', 'w'):close() end");
+        Lua.DoFile("Destroyed");
+        ToLogin();
+        Assert.True(File.Exists(destroyed));
         Assert.True(GameManager.Instance.GetIsVungleAdReady());
         GameManager.Instance.PlayVungleAd();
-        Assert.Contains("VungleAdViewed", Calls());
+        Assert.Equal("VungleAdViewed", Calls());
         Assert.False(GameManager.Instance.GetIsVungleAdReady());
     }
 

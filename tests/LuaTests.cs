@@ -57,19 +57,26 @@ public class LuaTests
 local function roundTrip(s) return AESHelper.DecryptLuaProto(AESHelper.EncryptLuaProto(s)) end
 local _, newError = pcall(AESHelper.New)
 local countOk = pcall(AESHelper.EncryptLuaProto, 'a', 'b')
+luanet.load_assembly('Stubs')
+luanet.import_type('SimpleFramework.Manager.GameManager').Instance:SetLogReceive(true)
+luanet.import_type('UnityEngine.Debug').Log('after the errors')
+luanet.import_type('System.GC').Collect()
 return roundTrip('妖怪 data'), roundTrip(''), AESHelper.EncryptLuaProto('x') ~= 'x', newError, countOk, tostring(AESHelper.GetClassType())");
         object[] results = Lua.DoFile("Aes");
         Assert.Equal("妖怪 data", results[0]);
         Assert.Equal("", results[1]);
         Assert.Equal(true, results[2]);
-        Assert.Contains("AESHelper class does not have a constructor function", (string)results[3]);
+        Assert.Equal("AESHelper class does not have a constructor function", results[3]);
         Assert.Equal(false, results[4]);
         Assert.Contains("AESHelper", (string)results[5]);
+        Assert.StartsWith("OnLogReceived after the errors ", Calls());
     }
 
     [Fact]
-    public void LogForwardingSendsEachMessageOnceUntilSwitchedOff()
+    public void LogForwardingSendsEachMessageOnceUntilSwitchedOffAfterARestart()
     {
+        ToLogin();
+        GameManager.Instance.SetLogReceive(true);
         ToLogin();
         GameManager.Instance.SetLogReceive(true);
         GameManager.Instance.SetLogReceive(true);

@@ -23,11 +23,11 @@ namespace SimpleFramework
 
         /// <summary>
         /// Calls the Lua function named after this object, such as GameManager.OnInitOK; null while
-        /// Lua is not started or has no such function.
+        /// Lua is not started or has no such function, and once this behaviour is destroyed.
         /// </summary>
         protected object[] CallMethod(string func, params object[] args)
         {
-            if (LuaManager == null)
+            if (LuaManager == null || this == null)
             {
                 return null;
             }

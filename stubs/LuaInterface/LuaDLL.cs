@@ -10,11 +10,18 @@ namespace LuaInterface
         public MonoPInvokeCallbackAttribute(Type type) { }
     }
 
+    public class LuaException : Exception
+    {
+        public LuaException(string message) : base(message) { }
+    }
+
     public static class LuaDLL
     {
+        // Lua's own lua_error would longjmp over the .NET frames of the callback, which .NET does not
+        // allow; the exception ends the callback and LuaScriptMgr raises the error in Lua.
         public static int luaL_error(IntPtr luaState, string message)
         {
-            return KeraLua.Lua.FromIntPtr(luaState).Error(message);
+            throw new LuaException(message);
         }
     }
 }
