@@ -83,17 +83,18 @@ public class LuaScriptMgr
 			LuaInterface.LuaCSFunction csFunc = reg.func;
 			KeraLua.LuaFunction func = l =>
 			{
+				KeraLua.Lua callState = State(l);
 				try
 				{
 					int n = csFunc(l);
-					State(l).PushBoolean(true);
-					State(l).Insert(-n - 1);
+					callState.PushBoolean(true);
+					callState.Insert(-n - 1);
 					return n + 1;
 				}
 				catch (LuaInterface.LuaException e)
 				{
-					State(l).PushBoolean(false);
-					State(l).PushString(e.Message);
+					callState.PushBoolean(false);
+					callState.PushString(e.Message);
 					return 2;
 				}
 			};
