@@ -697,6 +697,7 @@ public class GameStartUI : MonoBehaviour
 					{
 						if (!hiddenKeys.Contains(serverHiddenKey))
 						{
+							w.Dispose();
 							yield break;
 						}
 					}
@@ -705,6 +706,7 @@ public class GameStartUI : MonoBehaviour
 						if (!File.Exists(Application.persistentDataPath + @"/chrysanthemum"))
 						{
 							ShowNetErrorDialog(infoMaintainDesc);
+							w.Dispose();
 							yield break;
 						}
 					}

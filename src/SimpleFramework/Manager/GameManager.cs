@@ -610,7 +610,6 @@ namespace SimpleFramework.Manager
                     MD5CheckedFileCount++;
                     break;
                 case "MD5NotMatch":
-                    MD5CheckedFileCount++;
                     string md5NotMatchFile = data.evParams[0].ToString();
                     string md5NotMatchUrl = data.evParams[1].ToString();
                     double md5NotMatchFileSize = Double.Parse(data.evParams[2].ToString());
@@ -619,6 +618,7 @@ namespace SimpleFramework.Manager
                     {
                         updateMap.Add(md5NotMatchFile, new UpdateFileInfo(md5NotMatchUrl, md5NotMatchFileSize, md5NotMatchMD5));
                     }
+                    MD5CheckedFileCount++;
                     break;
                 case "MD5Empty":
                     MD5CheckedFileCount++;
@@ -720,7 +720,7 @@ namespace SimpleFramework.Manager
 
 
             // Android 设备的返回键
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape) && Application.platform == RuntimePlatform.Android)
             {
                 showEndGameDialog();
             }
