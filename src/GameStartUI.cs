@@ -643,7 +643,7 @@ public class GameStartUI : MonoBehaviour
 			string iosOnlineVersion = versionNode.GetAttribute("ios_online_ver");
 			string androidCheckVersion = versionNode.GetAttribute("android_check_ver");
 			string androidOnlineVersion = versionNode.GetAttribute("android_online_ver");
-			string platmformTestVersion = versionNode.GetAttribute("platform_test_ver");
+			string platformTestVersion = versionNode.GetAttribute("platform_test_ver");
 			bool isValidVersion = false;
 			if ("1.8.0" == androidCheckVersion)
 			{
@@ -655,7 +655,7 @@ public class GameStartUI : MonoBehaviour
 				isValidVersion = true;
 				serverListStr = "online_server_list";
 			}
-			else if ("1.8.0" == platmformTestVersion)
+			else if ("1.8.0" == platformTestVersion)
 			{
 				isValidVersion = true;
 				serverListStr = "platform_test_server_list";

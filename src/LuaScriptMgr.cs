@@ -54,7 +54,7 @@ public class LuaScriptMgr
 		CallFunction("Update");
 	}
 
-	public void LateUpate()
+	public void LateUpdate()
 	{
 		CallFunction("LateUpdate");
 	}

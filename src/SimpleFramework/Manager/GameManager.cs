@@ -730,7 +730,7 @@ namespace SimpleFramework.Manager
         {
             if (this.LuaManager != null && initialize)
             {
-                this.LuaManager.LateUpate();
+                this.LuaManager.LateUpdate();
             }
         }
 
