@@ -417,7 +417,7 @@ namespace SimpleFramework.Manager
             while (MD5CheckedFileCount < MD5CheckFileTotalCount)
             {
                 // For example, 30 of 120 lines checked gives Floor(25.0), shown as 25%.
-                GameStartUI.Instance.SetInfo(String.Format("正在校验文件 {0}%", Math.Floor(((double)MD5CheckedFileCount / (double)MD5CheckFileTotalCount) * 100)), string.Empty);
+                GameStartUI.Instance.SetInfo(String.Format("正在校验文件 {0}%", Math.Floor(((double)MD5CheckedFileCount / MD5CheckFileTotalCount) * 100)), string.Empty);
                 yield return new WaitForEndOfFrame();
             }
 
@@ -574,10 +574,10 @@ namespace SimpleFramework.Manager
 
 
             object[] param = { url, file, md5 };
-            ThreadEvent downloadDriven = new ThreadEvent();
-            downloadDriven.Key = "UpdateDownload";
-            downloadDriven.evParams.AddRange(param);
-            this.ThreadManager.AddEvent(downloadDriven, OnThreadCompleted);
+            ThreadEvent downloadEvent = new ThreadEvent();
+            downloadEvent.Key = "UpdateDownload";
+            downloadEvent.evParams.AddRange(param);
+            this.ThreadManager.AddEvent(downloadEvent, OnThreadCompleted);
         }
 
 
@@ -1105,8 +1105,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject currentActivity = GetJavaActivity();
-                string versionName = currentActivity.Call<string>("getManifestVersionName");
-                return versionName;
+                return currentActivity.Call<string>("getManifestVersionName");
             }
             else
             {
@@ -1122,8 +1121,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject currentActivity = GetJavaActivity();
-                int versionCode = currentActivity.Call<int>("getManifestVersionCode");
-                return versionCode;
+                return currentActivity.Call<int>("getManifestVersionCode");
             }
             else
             {
@@ -1167,8 +1165,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject currentActivity = GetJavaActivity();
-                string versionName = currentActivity.Call<string>("refresh3rdPlatformLoginInfo", platformID);
-                return versionName;
+                return currentActivity.Call<string>("refresh3rdPlatformLoginInfo", platformID);
             }
             else
             {
@@ -1357,8 +1354,7 @@ namespace SimpleFramework.Manager
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidJavaObject currentActivity = GetJavaActivity();
-                bool result = currentActivity.Call<bool>("isAdLoaded");
-                return result;
+                return currentActivity.Call<bool>("isAdLoaded");
             }
             else
             {
